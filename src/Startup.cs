@@ -84,6 +84,7 @@ namespace GALREVAN.Mussurana.CustomApis
             {
                 endpoints.MapControllers();
             });
+            RunCronJobIngestMultipleData(configuration, indicatorService);
         }
 
         private void RunCronJobIngestMultipleData(IConfiguration configuration, IIndicatorService indicatorService)
