@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Hangfire;
-using Hangfire.Dashboard;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
@@ -80,7 +79,7 @@ namespace GALREVAN.Framework.Hangfire
             services.AddHangfire(config => config.UseInMemoryStorage()).AddHangfireServer();
 
         public static IApplicationBuilder UseNoAuthorizedHangfireDashboard(this IApplicationBuilder app) =>
-            app.UseHangfireDashboard("/hangfire", new DashboardOptions { Authorization = new List<IDashboardAuthorizationFilter>() });
+            app.UseHangfireDashboard("/hangfire");
     }
 }
 

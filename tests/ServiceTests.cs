@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Hangfire;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -14,11 +16,16 @@ namespace GALREVAN.Mussurana.CustomApis.Tests
     public class ServiceTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
     {
         [Theory]
-        [InlineData("/swagger/v1/swagger.json", "\"openapi\"")]
-        [InlineData("/swagger/index.html", "swagger-ui")]
-        [InlineData("/hangfire/recurring", "IngestMultipleDataJob")]
-        public async Task PagesOpen(string path, string expected) =>
-            Assert.Contains(expected, await factory.CreateClient().GetStringAsync(path));
+        [InlineData("/swagger/v1/swagger.json", "127.0.0.1", 200, "\"openapi\"")]
+        [InlineData("/swagger/index.html", "127.0.0.1", 200, "swagger-ui")]
+        [InlineData("/hangfire/recurring", "127.0.0.1", 200, "IngestMultipleDataJob")]
+        [InlineData("/hangfire/recurring", "203.0.113.5", 401, "")]
+        public async Task PagesOpenToLocalClients(string path, string clientIp, int status, string expected)
+        {
+            var context = await factory.Server.SendAsync(c => { c.Request.Path = path; c.Connection.RemoteIpAddress = IPAddress.Parse(clientIp); });
+            Assert.Equal(status, context.Response.StatusCode);
+            Assert.Contains(expected, await new StreamReader(context.Response.Body).ReadToEndAsync());
+        }
 
         [Fact]
         public async Task IngestMultipleDataJobStoresTheReadings()
